@@ -1,5 +1,6 @@
 using Photon.Pun;
 using UnityEngine;
+using PelriVio.USK.Scripts;
 
 public class SpellCasting : MonoBehaviour
 {

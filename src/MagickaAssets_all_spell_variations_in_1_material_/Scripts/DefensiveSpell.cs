@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DefensiveSpell : MonoBehaviour
+{
+    public SpellCasting caster;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PlayerSelection : MonoBehaviour
+{
+    public GameObject[] characterOptions;
+    public int chosenCharacter;
+}

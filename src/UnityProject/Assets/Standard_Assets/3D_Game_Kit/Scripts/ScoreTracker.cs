@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace PelriVio.USK.Scripts
+{
+    public class ScoreTracker : MonoBehaviour
+    {
+    }
+}
