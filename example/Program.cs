@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CalviTor.Patch.Core.Compressing;
 
 if (args.Length == 4 && args[0] == "zip")
@@ -13,4 +14,17 @@ if (args.Length == 4 && args[0] == "zip")
         Console.WriteLine(file);
     }
     return;
+}
+
+// CHARACTER: 0 the gunner, 1 the mage, 2 the soldier; then one line a step from standard input.
+if (!int.TryParse(args.FirstOrDefault() ?? "0", out var character) || character is < 0 or > 2)
+{
+    Console.WriteLine("usage: CHARACTER (0 gunner, 1 mage, 2 soldier), or zip FOLDER OUT_FOLDER PASSWORD");
+    return;
+}
+Match.Load(character);
+Console.WriteLine(Match.Status());
+for (var line = Console.ReadLine(); line != null; line = Console.ReadLine())
+{
+    Console.WriteLine(Match.Line(line));
 }

@@ -83,6 +83,7 @@ namespace PelriVio.USK.Scripts
 
             mesh.material = materialOptions[Random.Range(0, materialOptions.Length)];
 
+            players = FindObjectsOfType<TestPlayerController>();
             targetPlayer = players[Random.Range(0,players.Length)];
             currentState = AIStates.chasing;
         }
