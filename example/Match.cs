@@ -128,7 +128,7 @@ public static class Match
         var ai = monster.AddComponent<TestAIController>();
         ai.agent = monster.AddComponent<NavMeshAgent>();
         ai.agent.stoppingDistance = 1;
-        (ai.enemyType, ai.proximityToTarget, ai.deathTime, ai.lookAtRange) = (type, 1, 3, 10);
+        (ai.enemyType, ai.proximityToTarget, ai.deathTime, ai.lookAtRange) = (type, 2, 3, 10);
         ai.mesh = monster.AddComponent<SkinnedMeshRenderer>();
         ai.materialOptions = new[] { new Material(), new Material() };
         return ai;

@@ -256,7 +256,7 @@ namespace PelriVio.USK.Scripts
                     Debug.Log("EXPLOSION!" + nearbyObject.gameObject);
                     if (nearbyObject.GetComponent<TestHealth>())
                     {
-                        nearbyObject.GetComponent<PhotonView>().RPC("TakeDamage", RpcTarget.AllBuffered,(float) damage);
+                        nearbyObject.GetComponent<PhotonView>().RPC("TakeDamage", RpcTarget.AllBuffered,(float) damage, null);
                     }
                             
                 }

@@ -103,8 +103,13 @@ namespace PelriVio.USK.Scripts
                 
                 anim.SetBool("Death",true);
 
+                if (player)
+                {
+                    player.isDead = true;
+                }
+
                 var sourceView = PhotonView.Find(damageSourceID);
-                var killer = sourceView.GetComponent<TestPlayerController>();
+                var killer = sourceView?.GetComponent<TestPlayerController>();
 
                 if (killer)
                 {
