@@ -65,7 +65,7 @@ public static class Match
 
         // The zombie and the boss come after the spawn manager, so they wake when the player has spawned.
         var zombie = Monster("Zombie", TestAIController.AIType.mob, 20, 0.5f, ammo);
-        zombie.GetComponent<NavMeshAgent>().speed = 2;
+        zombie.agent.speed = 2;
         (zombie.attackTimer, zombie.attackRange, zombie.damage) = (1, 1.5f, 5);
         Resources.Add(zombie.gameObject);
         Object.Instantiate(zombie.gameObject, new Vector3(10, 0, 0), Quaternion.identity);
