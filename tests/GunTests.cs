@@ -34,6 +34,7 @@ public class GunTests
         Match.Line("Alpha2");
         Assert.Equal((30, TestWeaponController.AttackStyle.Auto), (guns.ammoInClip, guns.attackStyle));
         Assert.False(guns.pistolObject.activeSelf);
+        Assert.Same(guns.rifleShot, guns.GetComponent<AudioSource>().clip);
         Match.Line("Mouse0 1");
         Assert.Equal(20, guns.ammoInClip);
         Assert.Equal(1, Match.Me().kills);
@@ -102,6 +103,13 @@ public class GunTests
         Match.Line("wait");
         Assert.Equal((67, 67), (guns.rifleReserve, guns.ammoReserve));
         Assert.Equal("30 / 67", guns.ui.ammoText.text);
+        Assert.False(pickup);
+
+        var other = Object.FindObjectsOfType<TestWeaponController>().Single(g => g != guns);
+        var reserve = other.pistolReserve;
+        pickup = Object.Instantiate(Resources.Load("AmmoPickup"), other.transform.position, Quaternion.identity).GetComponent<ItemPickUp>();
+        Match.Line("wait");
+        Assert.Equal((reserve, "30 / 67"), (other.pistolReserve, guns.ui.ammoText.text));
         Assert.False(pickup);
 
         Match.Load(1);

@@ -114,6 +114,22 @@ public class SpellTests
         hit.OnCollisionEnter(body);
         hit.OnCollisionEnter(body);
         Assert.Equal(90, Other().GetComponent<TestHealth>().health);
+
+        var copy = Object.Instantiate(spells.fireProjectile, new Vector3(0, 0, -3), new Quaternion(0, 1, 0, 0)).GetComponent<SpellProjectile>();
+        copy.caster = spells;
+        copy.GetComponent<PhotonView>().Owner = new Player(2);
+        Match.Line("wait 2.1");
+        Assert.True(copy);
+        copy.OnCollisionEnter(body);
+        Assert.Equal(90, Other().GetComponent<TestHealth>().health);
+        Assert.Equal(2, Object.FindObjectsOfType<PhotonView>().Count(v => v.name == "Explosion"));
+
+        var zombie = Object.FindObjectsOfType<BodyPartCollider>().First(b => b.hp.GetComponent<TestAIController>());
+        hit = Object.Instantiate(spells.fireProjectile, zombie.transform.position, Quaternion.identity).GetComponent<SpellProjectile>();
+        hit.caster = spells;
+        Match.Line("wait");
+        Assert.False(hit);
+        Assert.Equal(10, zombie.hp.health);
     }
 
     [Fact]
@@ -121,6 +137,14 @@ public class SpellTests
     {
         Assert.True(Holds(Mage(), Element.electric));
         Assert.Null(Object.FindObjectOfType<SpellPickup>());
+
+        var theirs = new GameObject("SpellPickup");
+        theirs.AddComponent<PhotonView>().Owner = new Player(2);
+        theirs.AddComponent<SphereCollider>().isTrigger = true;
+        theirs.AddComponent<SpellPickup>().elementPickup = Element.ice;
+        Match.Line("wait");
+        Assert.True(Holds(Match.Me().GetComponent<SpellCasting>(), Element.ice));
+        Assert.True(theirs);
 
         Match.Load(0);
         Assert.NotNull(Object.FindObjectOfType<SpellPickup>());

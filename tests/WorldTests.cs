@@ -85,6 +85,14 @@ public class WorldTests
         boss.GetComponent<PhotonView>().RPC("TakeDamage", RpcTarget.All, 200f, shooter);
         Assert.Equal(2, Object.FindObjectsOfType<ItemPickUp>().Length);
         Assert.Empty(boss.possibleLoot);
+
+        var remote = Object.Instantiate(Resources.Load("Zombie"), new Vector3(10, 0, 0), Quaternion.identity);
+        remote.GetComponent<PhotonView>().Owner = new Player(2);
+        Match.Line("wait");
+        remote.GetComponent<PhotonView>().RPC("TakeDamage", RpcTarget.All, 20f, shooter);
+        Assert.Equal(2, Object.FindObjectsOfType<ItemPickUp>().Length);
+        Match.Line("wait 3.1");
+        Assert.True(remote);
     }
 
     [Fact]
@@ -115,6 +123,12 @@ public class WorldTests
         Assert.Same(Object.FindObjectOfType<ResourceNode>(), me.gatherNode);
         Assert.True(me.nearGatherNode);
         Assert.InRange(me.gatherNode.amountToGive, 1, 5);
+
+        Object.FindObjectOfType<PlayerSelection>().characterOptions[1].GetComponent<PhotonView>().Owner = new Player(4);
+        new GameObject("Rejoin").AddComponent<PlayerSpawnManager>().playerSpawnerPrefab = Resources.Load("PlayerSpawner");
+        Match.Line("wait");
+        var rejoined = Object.FindObjectsOfType<TestPlayerController>().Single(p => p.photonView.Owner.ActorNumber == 4);
+        Assert.Equal(spawner.playerSpawnList[1].position.ToString(), rejoined.transform.position.ToString());
 
         spawner.CallRPC();
         Assert.Equal(new Vector3(0, 0, 10).ToString(), spawner.playerSpawnList.Single().position.ToString());

@@ -23,5 +23,13 @@ public class ZipCompressorTests
         Assert.Equal(new[] { Path.Combine(root, "out", "sub", "nested.bin") }, written);
         Assert.Equal(new byte[] { 0, 1, 2, 255 }, File.ReadAllBytes(written.Single()));
         Assert.Throws<ZipException>(() => ZipCompressor.ExtractZipFile(archive, "wrong", Path.Combine(root, "bad")));
+
+        var climbing = Path.Combine(root, "climbing.zip");
+        using (var zipStream = new ZipOutputStream(File.Create(climbing)))
+        {
+            zipStream.PutNextEntry(new ZipEntry("../outside.txt"));
+        }
+        Assert.Throws<IOException>(() => ZipCompressor.ExtractZipFile(climbing, null, Path.Combine(root, "in")));
+        Assert.False(File.Exists(Path.Combine(root, "outside.txt")));
     }
 }

@@ -22,7 +22,10 @@ public class SpellPickup : MonoBehaviour
         if (spellCast)
         {
             spellCast.SetElement(elementPickup);
-            PhotonNetwork.Destroy(gameObject);
+            if (gameObject.GetPhotonView().IsMine)
+            {
+                PhotonNetwork.Destroy(gameObject);
+            }
         }
         
     }

@@ -34,7 +34,7 @@ public class SpellProjectile : MonoBehaviour
     {
         transform.position += transform.forward * speed * Time.deltaTime;
 
-        if (Vector3.Distance(startLocation, transform.position) >= range)
+        if (photonView.IsMine && Vector3.Distance(startLocation, transform.position) >= range)
         {
             PhotonNetwork.Instantiate(explosion.name, transform.position, transform.rotation);
             PhotonNetwork.Destroy(gameObject);
@@ -44,6 +44,11 @@ public class SpellProjectile : MonoBehaviour
     public void OnCollisionEnter(Collision collision)
     {
         Debug.Log("Collided");
+
+        if (!photonView.IsMine)
+        {
+            return;
+        }
 
         if (alreadyHit)
         {
@@ -66,7 +71,10 @@ public class SpellProjectile : MonoBehaviour
             knockbackDirection.y = 0;
             knockbackDirection *= knockbackDistance;
 
-            enemyHit.hp.player.callKnockRPC(knockbackDirection);
+            if (enemyHit.hp.player)
+            {
+                enemyHit.hp.player.callKnockRPC(knockbackDirection);
+            }
         }
 
         PhotonNetwork.Instantiate(explosion.name, transform.position, transform.rotation);

@@ -46,8 +46,8 @@ public class PlayerSpawnManager : MonoBehaviour
 
             Debug.Log("Actor number is " + player.Owner.ActorNumber);
 
-            player.gameObject.transform.position = spawner.playerSpawnList[player.Owner.ActorNumber - 1].position;
-            player.gameObject.transform.rotation = spawner.playerSpawnList[player.Owner.ActorNumber - 1].rotation;
+            player.gameObject.transform.position = spawner.playerSpawnList[(player.Owner.ActorNumber - 1) % spawner.playerSpawnList.Count].position;
+            player.gameObject.transform.rotation = spawner.playerSpawnList[(player.Owner.ActorNumber - 1) % spawner.playerSpawnList.Count].rotation;
         }
         else
         {
@@ -74,8 +74,8 @@ public class PlayerSpawnManager : MonoBehaviour
 
             Debug.Log("Actor number is " + player.Owner.ActorNumber);
 
-            player.gameObject.transform.position = spawner.playerSpawnList[player.Owner.ActorNumber - 1].position;
-            player.gameObject.transform.rotation = spawner.playerSpawnList[player.Owner.ActorNumber - 1].rotation;
+            player.gameObject.transform.position = spawner.playerSpawnList[(player.Owner.ActorNumber - 1) % spawner.playerSpawnList.Count].position;
+            player.gameObject.transform.rotation = spawner.playerSpawnList[(player.Owner.ActorNumber - 1) % spawner.playerSpawnList.Count].rotation;
         }
         else
         {

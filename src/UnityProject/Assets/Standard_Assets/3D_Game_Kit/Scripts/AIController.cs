@@ -270,7 +270,10 @@ namespace PelriVio.USK.Scripts
 
         public void DestroySelf()
         {
-            PhotonNetwork.Destroy(gameObject);
+            if (gameObject.GetPhotonView().IsMine)
+            {
+                PhotonNetwork.Destroy(gameObject);
+            }
         }
     }
 }

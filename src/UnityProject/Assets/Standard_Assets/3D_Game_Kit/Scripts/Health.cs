@@ -82,7 +82,7 @@ namespace PelriVio.USK.Scripts
             {
                 
                 
-                if (dropLoot)
+                if (dropLoot && photonView.IsMine)
                 {
                     if (dropAllLoot)
                     {

@@ -31,7 +31,7 @@ namespace PelriVio.USK.Scripts
         public void OnTriggerEnter(Collider other)
         {
             var player = other.GetComponent<TestWeaponController>();
-            if (player)
+            if (player && player.gameObject.GetPhotonView().IsMine)
             {
                 switch (ammoType)
                 {
@@ -43,8 +43,11 @@ namespace PelriVio.USK.Scripts
                         break;
                 }
                 player.AmmoGained();
+            }
+
+            if (player && gameObject.GetPhotonView().IsMine)
+            {
                 PhotonNetwork.Destroy(gameObject);
-                
             }
         }
     }

@@ -418,7 +418,10 @@ namespace PelriVio.USK.Scripts
         public void SetPistolState(bool state)
         {
             pistolObject.SetActive(state);
-            audSource.clip = pistolShot;
+            if (state)
+            {
+                audSource.clip = pistolShot;
+            }
         }
 
         [PunRPC]

@@ -87,6 +87,10 @@ namespace CalviTor.Patch.Core.Compressing
                     var zipStream = zipFile.GetInputStream(entry);
 
                     var fullZipToPath = Path.Combine(outFolder, entryFileName);
+                    if (!Path.GetFullPath(fullZipToPath).StartsWith(Path.GetFullPath(outFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                    {
+                        throw new IOException("The entry " + entryFileName + " lies outside " + outFolder);
+                    }
                     var directoryName = Path.GetDirectoryName(fullZipToPath);
                     if (!string.IsNullOrEmpty(directoryName))
                     {
