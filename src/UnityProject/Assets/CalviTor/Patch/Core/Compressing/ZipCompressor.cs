@@ -75,6 +75,7 @@ namespace CalviTor.Patch.Core.Compressing
                     zipFile.Password = password;
                 }
 
+                var outRoot = Path.GetFullPath(outFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                 foreach (ZipEntry entry in zipFile)
                 {
                     if (!entry.IsFile)
@@ -87,7 +88,7 @@ namespace CalviTor.Patch.Core.Compressing
                     var zipStream = zipFile.GetInputStream(entry);
 
                     var fullZipToPath = Path.Combine(outFolder, entryFileName);
-                    if (!Path.GetFullPath(fullZipToPath).StartsWith(Path.GetFullPath(outFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                    if (!Path.GetFullPath(fullZipToPath).StartsWith(outRoot, StringComparison.Ordinal))
                     {
                         throw new IOException("The entry " + entryFileName + " lies outside " + outFolder);
                     }
