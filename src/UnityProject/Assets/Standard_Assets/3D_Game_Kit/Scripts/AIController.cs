@@ -219,7 +219,7 @@ namespace PelriVio.USK.Scripts
             {
                 var attackedPlayerPhotonView =targetPlayer.GetComponent<PhotonView>();
                 Debug.Log(attackedPlayerPhotonView);
-                attackedPlayerPhotonView.RPC("TakeDamage", RpcTarget.AllBuffered, (float) damage, null); ;
+                attackedPlayerPhotonView.RPC("TakeDamage", RpcTarget.AllBuffered, damage, null);
 
             }
             attacking = false;
@@ -256,7 +256,7 @@ namespace PelriVio.USK.Scripts
                     Debug.Log("EXPLOSION!" + nearbyObject.gameObject);
                     if (nearbyObject.GetComponent<TestHealth>())
                     {
-                        nearbyObject.GetComponent<PhotonView>().RPC("TakeDamage", RpcTarget.AllBuffered,(float) damage, null);
+                        nearbyObject.GetComponent<PhotonView>().RPC("TakeDamage", RpcTarget.AllBuffered, damage, null);
                     }
                             
                 }
