@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CalviTor.Patch.Core.Compressing;
 using Photon.Pun;
 using UnityEngine;
 
