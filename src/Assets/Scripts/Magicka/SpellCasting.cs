@@ -240,10 +240,10 @@ public class SpellCasting : MonoBehaviour
                         break;
                 }
 
-                PhotonView spellViewID = PhotonNetwork.Instantiate(defensiveToCast.name, 
+                PhotonView spellView = PhotonNetwork.Instantiate(defensiveToCast.name, 
                     transform.position, transform.rotation, 0).GetComponent<PhotonView>();
 
-                photonView.RPC("SetCasterDefense", RpcTarget.AllBuffered, spellViewID.ViewID);
+                photonView.RPC("SetCasterDefense", RpcTarget.AllBuffered, spellView.ViewID);
             }
         }
     }
@@ -264,10 +264,10 @@ public class SpellCasting : MonoBehaviour
     {
         anim.SetBool("isCasting", false);
 
-        PhotonView spellViewID = PhotonNetwork.Instantiate(projectileToCast.name, spellSpawnLocation.position,
+        PhotonView spellView = PhotonNetwork.Instantiate(projectileToCast.name, spellSpawnLocation.position,
             spellSpawnLocation.rotation, 0).GetComponent<PhotonView>();
 
-        photonView.RPC("SetCasterProjectile", RpcTarget.AllBuffered, spellViewID.ViewID);        
+        photonView.RPC("SetCasterProjectile", RpcTarget.AllBuffered, spellView.ViewID);        
     }
 
     public void SetElement(SpellElement element)
